@@ -1,0 +1,7 @@
+namespace Caltevel.Core
+{
+    public enum HttpMethod
+    {
+        GET, POST, PUT
+    }
+}

@@ -1,0 +1,5 @@
+using Caltevel.Core.Domain;
+
+namespace Caltevel.Core.JSON
+{
+}

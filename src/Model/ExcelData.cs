@@ -1,0 +1,10 @@
+using Caltevel.Core.JSON;
+
+namespace Caltevel.Core.Model
+{
+    public class ExcelData
+    {
+        public ContactInfo ContactInfo { get; set; }
+        public ContactsData ContactsStatus { get; set; }
+    }
+}
