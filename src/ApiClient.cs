@@ -35,7 +35,7 @@ namespace Caltevel.Core
                 string campaignuid = null;
                 //Get Local DB token for that campaign.
                 Uri url = new Uri(endPoint);
-                memberid = Convert.ToInt32(HttpUtility.ParseQueryString(url.Query).Get("member_uid"));
+                memberid = Convert.ToInt32(HttpUtility.ParseQueryString(url.Query).Get("member_id"));
                 campaignuid = HttpUtility.ParseQueryString(url.Query).Get("campaign_uid");
                 if (accessToken == null && memberid != 0 && campaignuid != null)
                 {

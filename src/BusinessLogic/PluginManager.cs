@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Caltevel.Core.Enums;
 using System.Linq;
 using Caltevel.Core.Helpers;
 using Caltevel.Core.Domain;
@@ -9,7 +8,6 @@ using Caltevel.Core.Services.Interfaces;
 using Caltevel.Core.Services;
 using Caltevel.Core.DAL;
 using Caltevel.Core.Excel;
-using Caltevel.Core.Excel.Common;
 using Caltevel.Core.Extensions;
 using Newtonsoft.Json;
 using Caltevel.Core.JSON;
@@ -117,6 +115,15 @@ namespace Caltevel.Core.BusinessLogic
 
         public void ReadLastSyncTimeFromSettings()
         {
+            try
+            {
+                string lastSyncTime = GetLastSyncTimeFromDB();
+                SaveLastSync(string.IsNullOrEmpty(lastSyncTime) ? null : lastSyncTime);
+            }
+            catch (Exception ex)
+            {
+                Utility.LogExceptionMessage("PluginManager", "ReadLastSyncTimeFromSettings", ex);
+            }
         }
 
         public string ConnectionString { get; internal set; }
@@ -735,7 +742,7 @@ namespace Caltevel.Core.BusinessLogic
                 foreach (KeyValuePair<int, Dictionary<string, object>> item in excelData)
                 {
                     bool isNew = true;
-                    if (item.Value["campaign_contact_uid"] != null)
+                    if (!string.IsNullOrEmpty(item.Value["campaign_contact_uid"]?.ToString()))
                     {
                         isNew = false;
 

@@ -22,6 +22,7 @@ namespace Caltevel.Core.Domain
         [StringLength(255)]
         public string email { get; set; }
         public long campaign_id { get; set; }
+        [ForeignKey("campaign_id")]
         public virtual campaign campaign { get; set; }
         [StringLength(255)]
         public string website_domain { get; set; }

@@ -12,7 +12,7 @@ namespace Caltevel.Core.Helpers
         {
             try
             {
-                var Log4NetConfigPath = Utility.GetInstallFolder() + "\\" + "Log.config";
+                var Log4NetConfigPath = Path.Combine(Utility.GetInstallFolder(), "Log.config");
                 var LogPath = Utility.GetLogFolder();
 
                 if (!Directory.Exists(LogPath))

@@ -104,7 +104,7 @@ namespace Caltevel.Core.Helpers
                 if (!File.Exists(sqlLiteFile))
                 {
                     var installDir = GetInstallFolder();
-                    var schema = installDir + @"\Schema.db";
+                    var schema = Path.Combine(installDir, "Schema.db");
                     IsSQLSchemaExist = false;
                     File.Copy(schema, sqlLiteFile);
                 }
@@ -409,7 +409,7 @@ namespace Caltevel.Core.Helpers
             {
                 using (var client = new WebClient())
                 {
-                    using (client.OpenRead("https://www.google.com/"))
+                    using (client.OpenRead(ConfigurationManager.AppSettings["ConnectionCheckUrl"] ?? "https://www.google.com/"))
                     {
                         return true;
                     }

@@ -43,7 +43,7 @@ namespace Caltevel.Core.Services
                 {
                     string contactResponse = ApiClient.ApiCall(
                     string.Format(
-                    "contacts/?campaign_uid={0}&excel=true&member_id={1}&page={2}&time={3}", pluginManager.CampUID, pluginManager.MemebrId, page, lastSyncTime), Helpers.HttpMethod.GET, pluginManager.UserInfo.Token);
+                    "contacts/?campaign_uid={0}&excel=true&member_id={1}&page={2}&time={3}", pluginManager.CampUID, pluginManager.MemebrId, page, lastSyncTime), HttpMethod.GET, pluginManager.UserInfo.Token);
                     if (!string.IsNullOrEmpty(contactResponse))
                     {
 

@@ -31,7 +31,7 @@ namespace Caltevel.Core.Services
                 request.campaign_uid = campUID;
                 request.access_code = accessCode;
                 request.employee_id = employID;
-                userObject = ApiClient.ApiCall("excel/login/plugin/", Helpers.HttpMethod.POST, token, null, request);
+                userObject = ApiClient.ApiCall("excel/login/plugin/", HttpMethod.POST, token, null, request);
                 if (!string.IsNullOrEmpty(userObject))
                 {
                     return JToken.Parse(userObject);
@@ -53,7 +53,7 @@ namespace Caltevel.Core.Services
                 request.email = email;
                 request.password = password;
                 request.type = type;
-                string userObject = ApiClient.ApiCall("team/login/", Helpers.HttpMethod.POST, token, null, request);
+                string userObject = ApiClient.ApiCall("team/login/", HttpMethod.POST, token, null, request);
                 if (!string.IsNullOrEmpty(userObject))
                 {
                     RootObject result = JsonConvert.DeserializeObject<RootObject>(userObject);

@@ -302,7 +302,7 @@ namespace Caltevel.Core.DAL.Managers
                     dbEntry.ninth_followup = item.ninth_followup;
                     dbEntry.tenth_followup = item.tenth_followup;
                     dbEntry.eleventh_followup = item.eleventh_followup;
-                    dbEntry.first_response = item.second_response;
+                    dbEntry.first_response = item.first_response;
                     dbEntry.from_email = item.from_email;
                     dbEntry.bounce = item.bounce;
                     dbEntry.campaigner = item.campaigner;
@@ -322,7 +322,7 @@ namespace Caltevel.Core.DAL.Managers
                     dbEntry.ninth_followup = dbEntry.ninth_followup;
                     dbEntry.tenth_followup = dbEntry.tenth_followup;
                     dbEntry.eleventh_followup = dbEntry.eleventh_followup;
-                    dbEntry.first_response = dbEntry.second_response;
+                    dbEntry.first_response = dbEntry.first_response;
                     dbEntry.from_email = dbEntry.from_email;
                     dbEntry.bounce = dbEntry.bounce;
                     dbEntry.campaigner = dbEntry.campaigner;

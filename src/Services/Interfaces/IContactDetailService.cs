@@ -1,0 +1,6 @@
+namespace Caltevel.Core.Services.Interfaces
+{
+    public interface IContactDetailService
+    {
+    }
+}
