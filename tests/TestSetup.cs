@@ -21,9 +21,12 @@ namespace Caltevel.Core.Tests
         private static int _memberId = 100;
         private static CampaignServer.CampaignServer _server;
 
-        static TestSetup()
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void UseAFreshDataFolder()
         {
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "caltevel-tests-" + Guid.NewGuid().ToString("N")));
+            string dataHome = Path.Combine(Path.GetTempPath(), "caltevel-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dataHome);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataHome);
         }
 
         public static PluginManager NewPluginManager(string campUID = null)

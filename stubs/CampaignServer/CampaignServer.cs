@@ -18,7 +18,8 @@ namespace CampaignServer
 {
     public class CampaignServer
     {
-        // The colour the server gives a contact that it accepts: white background, black text.
+        // The colour the server gives a contact that it accepts: white background, black text. What it
+        // holds counts as synced, so it keeps sync_status 1 and the sender's local id is not kept.
         private const string AcceptedColor = "#FFFFFF|#000000";
         private readonly HttpListener _listener = new HttpListener();
         private readonly JObject _data;
@@ -180,10 +181,10 @@ namespace CampaignServer
                     if (stored == null)
                     {
                         stored = new JObject(new JProperty("campaign_contact_uid", Guid.NewGuid().ToString("N")),
-                            new JProperty("created_at", DateTime.UtcNow), new JProperty("color_code", AcceptedColor));
+                            new JProperty("created_at", DateTime.UtcNow), new JProperty("color_code", AcceptedColor), new JProperty("sync_status", 1));
                         contacts.Add(stored);
                     }
-                    foreach (var property in item.Properties().Where(p => !new[] { "id", "campaign_contact_uid", "created_at", "color_code" }.Contains(p.Name)))
+                    foreach (var property in item.Properties().Where(p => !new[] { "id", "campaign_contact_uid", "created_at", "color_code", "sync_status" }.Contains(p.Name)))
                     {
                         stored[property.Name] = property.Value;
                     }
