@@ -61,6 +61,8 @@ namespace CampaignServer
                 string body = new StreamReader(request.InputStream).ReadToEnd();
                 string path = request.Url.AbsolutePath.Trim('/');
                 var query = request.QueryString;
+                var user = (JObject)_tokens[request.Headers["Authorization"] ?? ""];
+                JToken sync = path == "sync/contact" ? JObject.Parse(body)["data"] : null;
                 if (path == "" && request.HttpMethod == "GET")
                 {
                     answer = new JObject(new JProperty("success", true));
@@ -76,16 +78,16 @@ namespace CampaignServer
                     answer = new JObject(new JProperty("success", campaign != null && (string)campaign["access_code"] == form["access_code"]),
                         new JProperty("campaign_uid", form["campaign_uid"]), new JProperty("employee_id", form["employee_id"]));
                 }
-                else if (_tokens[request.Headers["Authorization"] ?? ""] == null)
+                else if (user == null)
                 {
                     status = 401;
                     answer = new JObject(new JProperty("success", false), new JProperty("message", "Invalid token"));
                 }
-                else if (FindCampaign(path == "sync/contact" ? (string)JObject.Parse(body)["data"]["campaign_uid"] : query["campaign_uid"]) is JObject campaign)
+                else if (FindCampaign(sync != null ? (string)sync["campaign_uid"] : query["campaign_uid"]) is JObject campaign)
                 {
                     if (path == "contacts" && request.HttpMethod == "GET")
                     {
-                        answer = Contacts(campaign, query, (JObject)_tokens[request.Headers["Authorization"]]);
+                        answer = Contacts(campaign, query, user);
                     }
                     else if (path == "campaign/details" && request.HttpMethod == "GET")
                     {
@@ -93,7 +95,7 @@ namespace CampaignServer
                     }
                     else if (path == "sync/contact" && (request.HttpMethod == "POST" || request.HttpMethod == "PUT"))
                     {
-                        answer = Sync(campaign, (JArray)JObject.Parse(body)["data"]["contact_data"], request.HttpMethod == "PUT");
+                        answer = Sync(campaign, (JArray)sync["contact_data"], request.HttpMethod == "PUT");
                     }
                     else
                     {

@@ -32,10 +32,7 @@ namespace Caltevel.Core.DAL.Managers
         {
             try
             {
-                using (var dbContext = new CaltevelMainDataContext(connectionString))
-                {
-                    return dbContext.Campaigns.Where(c => c.campaign_uid == campUId).FirstOrDefault().id;
-                }
+                return GetByCampaignId(connectionString, campUId).id;
             }
             catch (Exception excep)
             {
