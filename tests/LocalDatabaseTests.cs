@@ -102,8 +102,10 @@ namespace Caltevel.Core.Tests
             Assert.False(pluginManager.ValidateCompanyDNC("Open Clinic"));
             Assert.True(pluginManager.ValidateWebsiteDNC("blockedclinic.com"));
             Assert.True(pluginManager.ValidateWebsiteDNC("https://www.blockedclinic.com"));
+            Assert.True(pluginManager.ValidateWebsiteDNC("HTTPS://WWW.BlockedClinic.com"));
             Assert.False(pluginManager.ValidateWebsiteDNC("openclinic.com"));
             Assert.True(pluginManager.ValidateEmailDNC("nora@donotcall.org"));
+            Assert.True(pluginManager.ValidateEmailDNC("Nora@DoNotCall.org"));
             Assert.True(pluginManager.ValidateEmailDNC("anyone@blockedclinic.com"));
             Assert.False(pluginManager.ValidateEmailDNC("ann@openclinic.com"));
         }

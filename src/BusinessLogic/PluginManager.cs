@@ -609,6 +609,7 @@ namespace Caltevel.Core.BusinessLogic
 
             try
             {
+                website = website.Trim().ToLower();
                 string website_domain = string.Empty;
 
                 if (website != "")
@@ -669,6 +670,7 @@ namespace Caltevel.Core.BusinessLogic
 
             try
             {
+                email = email.Trim().ToLower();
                 string domain_name = string.Empty;
 
                 if (email != "")
