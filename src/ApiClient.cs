@@ -90,7 +90,7 @@ namespace Caltevel.Core
                             request.AddHeader("Authorization", accessToken);
                             JsonSerializerSettings jsonSerializerSettiongs = new JsonSerializerSettings();
                             jsonSerializerSettiongs.DateFormatString = "yyyy-MM-dd HH:mm:ss";
-                            string jsonString = JsonConvert.SerializeObject(jsonContact);
+                            string jsonString = JsonConvert.SerializeObject(jsonContact, jsonSerializerSettiongs);
                             Utility.LogMessage("VVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVV    Requested post data to server  \r\n\n: " + jsonString + "\r\n\n");
                             request.AddHeader("Content-Type", "application/json");
                             request.AddParameter("application/json", jsonString, ParameterType.RequestBody);

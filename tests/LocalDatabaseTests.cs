@@ -154,6 +154,11 @@ namespace Caltevel.Core.Tests
             contact stored = Stored(pluginManager, "reply@example.com");
             Assert.Equal("Interested!", stored.first_response);
             Assert.Equal("Call me in May", stored.second_response);
+
+            // An item without a lead status keeps the stored follow-up fields.
+            contact.lead_status_value = null;
+            pluginManager.SaveDataToDb(null, new[] { contact }.AsQueryable());
+            Assert.Equal("Interested!", Stored(pluginManager, "reply@example.com").first_response);
         }
 
         [Fact]

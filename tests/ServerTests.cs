@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Caltevel.Core.BusinessLogic;
 using Caltevel.Core.DAL.Managers;
 using Caltevel.Core.Domain;
@@ -68,6 +69,11 @@ namespace Caltevel.Core.Tests
             Assert.Equal(new[] { stored.id }, pluginManager.DBValidateQuries("select id from campaign").Select(long.Parse));
             Assert.Equal(new[] { "Hospital IT" }, pluginManager.DBValidateQuries("select pseudo_name from lqp where campaign_id = " + stored.id));
             Assert.Single(pluginManager.DBValidateQuries("select id from lqp"));
+
+            // A campaign that has not launched yet comes without a launch date.
+            PluginManager notLaunched = TestSetup.SignedIn("CAMP-300", "omar@example.com", "omar-pass");
+            notLaunched.UpdateCampaign();
+            Assert.Equal("Clinic Pilot", new CampaignManager().GetByCampaignId(notLaunched.ConnectionString, "CAMP-300").campaign_name);
         }
 
         [Fact]
@@ -103,6 +109,12 @@ namespace Caltevel.Core.Tests
 
             List<contact> changed = campaignService.FetchCampainContacts(new DateTime(2026, 11, 20), false, pluginManager.UserInfo.Token, pluginManager);
             Assert.Equal(new[] { "CC-1003" }, changed.Select(c => c.campaign_contact_uid));
+
+            // Without a page size from the server, pages are read until one comes back empty.
+            pluginManager.UserInfo.contacts_limit = null;
+            var fetch = Task.Run(() => campaignService.FetchCampainContacts(null, true, pluginManager.UserInfo.Token, pluginManager));
+            Assert.True(fetch.Wait(TimeSpan.FromSeconds(30)));
+            Assert.Equal(3, fetch.Result.Count);
         }
 
         [Fact]

@@ -64,7 +64,7 @@ namespace Caltevel.Core.BusinessLogic
             Utility.LogMessage("Notify");
             var metadata = new Bugsnag.Metadata();
             metadata.AddToTab("Data", data);
-            _baseClient.Notify(ex);
+            _baseClient.Notify(ex, metadata);
         }
     }
 }

@@ -287,7 +287,7 @@ namespace Caltevel.Core.BusinessLogic
 
                     if (!isUpdate)
                     {
-                        if (emails.Any(t => t.Equals(email, StringComparison.OrdinalIgnoreCase)))
+                        if (emails.Any(t => string.Equals(t, email, StringComparison.OrdinalIgnoreCase)))
                         {
                             Utility.LogMessage("!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!");
                             Utility.LogMessage("Duplicate Email found while adding new contact : " + email);
@@ -321,15 +321,19 @@ namespace Caltevel.Core.BusinessLogic
 
                 if (campaigns != null && campaigns.Count > 0)
                 {
+                    bool dncsCleared = false;
                     foreach (campaign Campaign in campaigns)
                     {
                         var dcns = Campaign.dncs;
                         if (dcns != null && dcns.Count > 0)
                         {
-                            
-                            using (CaltevelMainDataContext context = new CaltevelMainDataContext(ConnectionString))
+                            if (!dncsCleared)
                             {
-                                context.Database.ExecuteSqlCommand("DELETE FROM dnc");
+                                using (CaltevelMainDataContext context = new CaltevelMainDataContext(ConnectionString))
+                                {
+                                    context.Database.ExecuteSqlCommand("DELETE FROM dnc");
+                                }
+                                dncsCleared = true;
                             }
 
                             dncManager.SaveAll(ConnectionString, dcns.AsQueryable());

@@ -17,7 +17,7 @@ namespace Caltevel.Core.Extensions
             {
                 string pattern = @"^(https?://)?(www\.)?";
                 string replacement = "";
-                Regex regEx = new Regex(pattern);
+                Regex regEx = new Regex(pattern, RegexOptions.IgnoreCase);
                 domain = regEx.Replace(website, replacement);
             }
             catch (Exception ex)

@@ -41,6 +41,7 @@ namespace Caltevel.Core.Services
                 contacts = new List<contact>();
                 do
                 {
+                    contactObject = null;
                     string contactResponse = ApiClient.ApiCall(
                     string.Format(
                     "contacts/?campaign_uid={0}&excel=true&member_id={1}&page={2}&time={3}", pluginManager.CampUID, pluginManager.MemebrId, page, lastSyncTime), HttpMethod.GET, pluginManager.UserInfo.Token);
@@ -48,7 +49,7 @@ namespace Caltevel.Core.Services
                     {
 
                         contactObject = JsonConvert.DeserializeObject<JsonContactObject>(contactResponse);
-                        if (contactObject != null && contactObject.Contacts.Count > 0)
+                        if (contactObject != null && contactObject.Contacts != null && contactObject.Contacts.Count > 0)
                         {
                             contacts.AddRange(contactObject.Contacts);
                         }
@@ -61,7 +62,7 @@ namespace Caltevel.Core.Services
                     }
                     page++;
                 }
-                while (contactObject.Contacts.Count >= contacts_get_limit);
+                while (contactObject?.Contacts != null && contactObject.Contacts.Count > 0 && contactObject.Contacts.Count >= contacts_get_limit);
 
 
                 return contacts;
@@ -142,16 +143,16 @@ namespace Caltevel.Core.Services
                                 campaign_name = jsonCampaign.campaign_name,
                                 campaign_uid = !string.IsNullOrEmpty(jsonCampaign.campaign_uid) ? jsonCampaign.campaign_uid : string.Format("CAMP87954{0}", count),
                                 cold_count = jsonCampaign.cold_count,
-                                created_by = jsonCampaign.created_by.ToString(),
+                                created_by = jsonCampaign.created_by?.ToString(),
                                 contacts_created_today = jsonCampaign.contacts_created_today,
-                                launch_date = DateTime.Parse(jsonCampaign.launch_date),
+                                launch_date = string.IsNullOrEmpty(jsonCampaign.launch_date) ? DateTime.MinValue : DateTime.Parse(jsonCampaign.launch_date),
                                 lead_count = jsonCampaign.lead_count,
                                 negative_count = jsonCampaign.negative_count,
                                 not_contacted = jsonCampaign.not_contacted,
                                 hot_count = jsonCampaign.hot_count,
                                 total_contacts_count = jsonCampaign.total_contacts_count,
                                 researcher_target = jsonCampaign.researcher_target,
-                                updated_by = jsonCampaign.updated_by.ToString(),
+                                updated_by = jsonCampaign.updated_by?.ToString(),
                                 weekly_contact_created = jsonCampaign.weekly_contact_created,
                                 status = jsonCampaign.campaign_status,
                                 weekly_target = jsonCampaign.weekly_target,
@@ -162,7 +163,7 @@ namespace Caltevel.Core.Services
                             {
                                 campaign.lqps.Add(lqpObj);
                             }
-                            if (jsonCampaign.dnc.Count > 0)
+                            if (jsonCampaign.dnc != null && jsonCampaign.dnc.Count > 0)
                             {
                                 foreach (JsonDnc campaignDnc in jsonCampaign.dnc)
                                 {

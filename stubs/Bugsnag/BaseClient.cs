@@ -1,10 +1,11 @@
 /*
  * Stand-in for the Bugsnag crash-report client, which this machine cannot reach. It keeps only the
  * members that Caltevel.Core calls, and Notify writes the report (exception, app version, release
- * stage and user) to standard error instead of sending it.
+ * stage, user and any metadata) to standard error instead of sending it.
  */
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Bugsnag.Clients
 {
@@ -21,6 +22,12 @@ namespace Bugsnag.Clients
         {
             Console.Error.WriteLine("Bugsnag report: {0}\r\nApp version: {1}, release stage: {2}, user: {3} ({4}, {5})",
                 ex, Config.AppVersion, Config.ReleaseStage, Config.UserId, Config.UserName, Config.UserEmail);
+        }
+
+        public void Notify(Exception ex, Metadata data)
+        {
+            Notify(ex);
+            Console.Error.WriteLine("Metadata: {0}", data);
         }
     }
 
@@ -50,6 +57,11 @@ namespace Bugsnag
         public void AddToTab(string tabName, object data)
         {
             _tabs[tabName] = data;
+        }
+
+        public override string ToString()
+        {
+            return string.Join(", ", _tabs.Select(t => t.Key + ": " + t.Value));
         }
     }
 }

@@ -392,8 +392,10 @@ namespace Caltevel.Core.DAL.Managers
         {
             try
             {
-                var dbContext = new CaltevelMainDataContext(connectionString);
-                return dbContext.Contacts.DefaultIfEmpty().Max(p => p == null ? 0 : p.id);
+                using (var dbContext = new CaltevelMainDataContext(connectionString))
+                {
+                    return dbContext.Contacts.DefaultIfEmpty().Max(p => p == null ? 0 : p.id);
+                }
             }
             catch (Exception excep)
             {

@@ -61,8 +61,10 @@ namespace Caltevel.Core.DAL.Managers
         {
             try
             {
-                var dbContext = new CaltevelMainDataContext(connectionString);
-                return dbContext.DNCs.DefaultIfEmpty().Max(p => p == null ? 0 : p.id);
+                using (var dbContext = new CaltevelMainDataContext(connectionString))
+                {
+                    return dbContext.DNCs.DefaultIfEmpty().Max(p => p == null ? 0 : p.id);
+                }
             }
             catch (Exception excep)
             {
@@ -93,13 +95,15 @@ namespace Caltevel.Core.DAL.Managers
         {
             try
             {
-                var dbContext = new CaltevelMainDataContext(connectionString);
-                // The statement has no WHERE clause, so every dnc row gets campId.
-                string strSqlCommand = "update dnc set campaign_id = @campId";
-                // ExecuteSqlCommand runs the update in the database right away, outside change
-                // tracking, so SaveChanges below has no tracked changes to write.
-                dbContext.Database.ExecuteSqlCommand(strSqlCommand, new SQLiteParameter("@campId", campId));
-                dbContext.SaveChanges();
+                using (var dbContext = new CaltevelMainDataContext(connectionString))
+                {
+                    // The statement has no WHERE clause, so every dnc row gets campId.
+                    string strSqlCommand = "update dnc set campaign_id = @campId";
+                    // ExecuteSqlCommand runs the update in the database right away, outside change
+                    // tracking, so SaveChanges below has no tracked changes to write.
+                    dbContext.Database.ExecuteSqlCommand(strSqlCommand, new SQLiteParameter("@campId", campId));
+                    dbContext.SaveChanges();
+                }
             }
             catch (Exception excep)
             {

@@ -66,11 +66,13 @@ namespace Caltevel.Core.DAL.Managers
         {
             try
             {
-                var dbContext = new CaltevelMainDataContext(connectionString);
-                // When no profile has this campaign_id, FirstOrDefault returns null and reading id
-                // throws. The exception is logged and 0 is returned, so 0 means no profile or a
-                // failed query.
-                return dbContext.Lqps.Where(b => b.campaign_id == campId).FirstOrDefault().id;
+                using (var dbContext = new CaltevelMainDataContext(connectionString))
+                {
+                    // When no profile has this campaign_id, FirstOrDefault returns null and reading id
+                    // throws. The exception is logged and 0 is returned, so 0 means no profile or a
+                    // failed query.
+                    return dbContext.Lqps.Where(b => b.campaign_id == campId).FirstOrDefault().id;
+                }
             }
             catch (Exception excep)
             {
