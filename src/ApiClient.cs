@@ -88,9 +88,9 @@ namespace Caltevel.Core
                         if (jsonContact != null)
                         {
                             request.AddHeader("Authorization", accessToken);
-                            JsonSerializerSettings jsonSerializerSettiongs = new JsonSerializerSettings();
-                            jsonSerializerSettiongs.DateFormatString = "yyyy-MM-dd HH:mm:ss";
-                            string jsonString = JsonConvert.SerializeObject(jsonContact, jsonSerializerSettiongs);
+                            JsonSerializerSettings jsonSerializerSettings = new JsonSerializerSettings();
+                            jsonSerializerSettings.DateFormatString = "yyyy-MM-dd HH:mm:ss";
+                            string jsonString = JsonConvert.SerializeObject(jsonContact, jsonSerializerSettings);
                             Utility.LogMessage("VVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVV    Requested post data to server  \r\n\n: " + jsonString + "\r\n\n");
                             request.AddHeader("Content-Type", "application/json");
                             request.AddParameter("application/json", jsonString, ParameterType.RequestBody);

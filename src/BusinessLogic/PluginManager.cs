@@ -324,8 +324,8 @@ namespace Caltevel.Core.BusinessLogic
                     bool dncsCleared = false;
                     foreach (campaign Campaign in campaigns)
                     {
-                        var dcns = Campaign.dncs;
-                        if (dcns != null && dcns.Count > 0)
+                        var dncs = Campaign.dncs;
+                        if (dncs != null && dncs.Count > 0)
                         {
                             if (!dncsCleared)
                             {
@@ -336,7 +336,7 @@ namespace Caltevel.Core.BusinessLogic
                                 dncsCleared = true;
                             }
 
-                            dncManager.SaveAll(ConnectionString, dcns.AsQueryable());
+                            dncManager.SaveAll(ConnectionString, dncs.AsQueryable());
 
                             long campid = new CampaignManager().getCampIdByCampUID(ConnectionString, campUID);
                        
@@ -734,8 +734,8 @@ namespace Caltevel.Core.BusinessLogic
             try
             {
                 CampaignManager campaignManager = new CampaignManager();
-                List<contact> UnsyncedconatctstoDB = new List<contact>();
-                List<contact> UpdatedContactsToDB = new List<contact>();
+                List<contact> unsyncedContactsToDB = new List<contact>();
+                List<contact> updatedContactsToDB = new List<contact>();
 
                 Utility.LogMessage("Campaign UID while inserting data to local DB :" + this.CampUID);
 
@@ -781,7 +781,7 @@ namespace Caltevel.Core.BusinessLogic
                             cont.draft = "0";
                             cont.first_response = "";
                             cont.second_response = "";
-                            UnsyncedconatctstoDB.Add(cont);
+                            unsyncedContactsToDB.Add(cont);
                         }
                         else
                         {
@@ -795,7 +795,7 @@ namespace Caltevel.Core.BusinessLogic
                                 cont.lead_status_value = "0";
                             }
 
-                            UpdatedContactsToDB.Add(cont);
+                            updatedContactsToDB.Add(cont);
                         }
 
                     }
@@ -804,7 +804,7 @@ namespace Caltevel.Core.BusinessLogic
                 }
 
                 Utility.LogMessage("SaveDataToDb in Method ConvertLocalExcelDatatoContactAndSave");
-                this.SaveDataToDb(UnsyncedconatctstoDB.AsQueryable(), UpdatedContactsToDB.AsQueryable());
+                this.SaveDataToDb(unsyncedContactsToDB.AsQueryable(), updatedContactsToDB.AsQueryable());
             }
             catch (Exception ex)
             {
@@ -1083,13 +1083,13 @@ namespace Caltevel.Core.BusinessLogic
                 {
                     idsList.AddRange(contacts.Select(o => o.id));
 
-                    string sringofids = string.Empty;
-                    sringofids = string.Join(",", idsList);
+                    string idsString = string.Empty;
+                    idsString = string.Join(",", idsList);
 
 
-                    Utility.LogMessage("Ids to update :" + sringofids);
+                    Utility.LogMessage("Ids to update :" + idsString);
                     
-                    this.updateSyncStatus(-1, sringofids);
+                    this.updateSyncStatus(-1, idsString);
 
                     successcontactlist.AddRange(this.SyncContactsToServer(contacts));
                     this.SaveDataToDbBasedOnLocalUID(null, successcontactlist.AsQueryable<contact>());
@@ -1246,11 +1246,11 @@ namespace Caltevel.Core.BusinessLogic
             {
                 using (CaltevelMainDataContext context = new CaltevelMainDataContext(ConnectionString))
                 {
-                    List<contact> containedConatct = context.Contacts.Where(t => (t.email == emailValue || t.alternate_email == emailValue) && t.campaign_contact_uid != null).ToList();
+                    List<contact> containedContacts = context.Contacts.Where(t => (t.email == emailValue || t.alternate_email == emailValue) && t.campaign_contact_uid != null).ToList();
 
                     Utility.LogMessage("DUPLICATE VALUE CHECK WHILE UDPATING EMAIL OR ALTERNATE EMAIL");
 
-                    if (containedConatct.Count > 0 )
+                    if (containedContacts.Count > 0 )
                     {
                         status = true;
                     }

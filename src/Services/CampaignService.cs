@@ -89,16 +89,16 @@ namespace Caltevel.Core.Services
                 string utctime = null;
                 dncCreatedAtMax = dncCreatedAtMax.ToUniversalTime();
                 utctime = dncCreatedAtMax.ToString("yyyy-MM-dd H") + ":00:00";
-                string campainsResponse = string.Empty;
+                string campaignsResponse = string.Empty;
                 if (pluginManager.UserInfo != null)
                 {
-                    campainsResponse = ApiClient.ApiCall(string.Format("campaign/details/?campaign_uid={0}&excel=true&member_id={1}&dnc_created_at={2}", pluginManager.CampUID, pluginManager.MemebrId, utctime),
+                    campaignsResponse = ApiClient.ApiCall(string.Format("campaign/details/?campaign_uid={0}&excel=true&member_id={1}&dnc_created_at={2}", pluginManager.CampUID, pluginManager.MemebrId, utctime),
                         HttpMethod.GET, pluginManager.UserInfo.Token);
                   }
-                if (!string.IsNullOrEmpty(campainsResponse))
+                if (!string.IsNullOrEmpty(campaignsResponse))
                 {
                     campaigns = new List<campaign>();
-                    JsonCampaignObject jsonCampaignObject = JsonConvert.DeserializeObject<JsonCampaignObject>(campainsResponse);
+                    JsonCampaignObject jsonCampaignObject = JsonConvert.DeserializeObject<JsonCampaignObject>(campaignsResponse);
                     if (jsonCampaignObject != null && jsonCampaignObject.Campaigns.Count > 0)
                     {
                         int count = 0;

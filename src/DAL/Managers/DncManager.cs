@@ -119,14 +119,14 @@ namespace Caltevel.Core.DAL.Managers
         {
             try
             {
-                DateTime TempCreatedat = DateTime.MinValue;
+                DateTime maxCreatedAt = DateTime.MinValue;
 
                 using (var dbContext = new CaltevelMainDataContext(connectionString))
                 {
-                    TempCreatedat = dbContext.DNCs.DefaultIfEmpty().Max(p => p == null ? DateTime.MinValue : p.created_at);
+                    maxCreatedAt = dbContext.DNCs.DefaultIfEmpty().Max(p => p == null ? DateTime.MinValue : p.created_at);
                 }
 
-                return TempCreatedat;
+                return maxCreatedAt;
             }
             catch (Exception excep)
             {
