@@ -31,12 +31,10 @@ namespace Caltevel.Core
                 endPoint = Utility.ApiBase + restRequest;
                 Utility.LogMessage(string.Format("ApiCall Endpoints: {0}", endPoint));
                 RestClient client = new RestClient(Utility.ApiBase);
-                int memberid = 0;
-                string campaignuid = null;
                 //Get Local DB token for that campaign.
                 Uri url = new Uri(endPoint);
-                memberid = Convert.ToInt32(HttpUtility.ParseQueryString(url.Query).Get("member_id"));
-                campaignuid = HttpUtility.ParseQueryString(url.Query).Get("campaign_uid");
+                int memberid = Convert.ToInt32(HttpUtility.ParseQueryString(url.Query).Get("member_id"));
+                string campaignuid = HttpUtility.ParseQueryString(url.Query).Get("campaign_uid");
                 if (accessToken == null && memberid != 0 && campaignuid != null)
                 {
                     PluginManager pluginManager = new PluginManager(memberid, campaignuid);

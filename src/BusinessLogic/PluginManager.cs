@@ -380,8 +380,7 @@ namespace Caltevel.Core.BusinessLogic
 
                     updatedIDS.AddRange(Updatedcontacts.Select(o => o.id));
 
-                    string idsString = string.Empty;
-                    idsString = string.Join(",", updatedIDS);
+                    string idsString = string.Join(",", updatedIDS);
 
                     Utility.LogMessage("Ids to update :" + idsString);
 
@@ -764,7 +763,6 @@ namespace Caltevel.Core.BusinessLogic
                         cont.campaign_id = campid;
                         cont.updated_by = this.MemebrId;
                         cont.updated_at = DateTime.UtcNow;
-                        string batch;
 
                         if (isNew)
                         {
@@ -774,8 +772,7 @@ namespace Caltevel.Core.BusinessLogic
                             }
                             cont.created_by = this.MemebrId;
                             cont.color_code = initialcolorcode;
-                            batch = "BATCH CREATE " + DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm");
-                            cont.btach_id = batch;
+                            cont.btach_id = "BATCH CREATE " + DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm");
                             cont.created_at = DateTime.UtcNow;
                             cont.lead_status_value = "0";
                             cont.draft = "0";
@@ -787,8 +784,7 @@ namespace Caltevel.Core.BusinessLogic
                         {
                             cont.campaign_contact_uid = excelObj.campaign_contact_uid;
                             cont.sync_status = 0;
-                            batch = "BATCH UPDATE " + DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm");
-                            cont.btach_id = batch;
+                            cont.btach_id = "BATCH UPDATE " + DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm");
 
                             if (excelObj.lead_status_value == null)
                             {
@@ -1069,11 +1065,9 @@ namespace Caltevel.Core.BusinessLogic
             {
                 List<long> idsList = new List<long>();
 
-                List<contact> contacts = new List<contact>();
-
                 ContactManager contactManager = new ContactManager();
 
-                contacts = contactManager.GetAll(ConnectionString).OrderByDescending(o => o.id).Where(t => t.campaign_contact_uid == null && t.is_valid==1 && t.sync_status == 0).Take(pageinatationLimit).ToList();
+                List<contact> contacts = contactManager.GetAll(ConnectionString).OrderByDescending(o => o.id).Where(t => t.campaign_contact_uid == null && t.is_valid==1 && t.sync_status == 0).Take(pageinatationLimit).ToList();
 
                 List<contact> successcontactlist = new List<contact>();
 
@@ -1083,8 +1077,7 @@ namespace Caltevel.Core.BusinessLogic
                 {
                     idsList.AddRange(contacts.Select(o => o.id));
 
-                    string idsString = string.Empty;
-                    idsString = string.Join(",", idsList);
+                    string idsString = string.Join(",", idsList);
 
 
                     Utility.LogMessage("Ids to update :" + idsString);

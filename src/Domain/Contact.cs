@@ -61,7 +61,6 @@ namespace Caltevel.Core.Domain
         public Int32 updated_by { get; set; }
         public long campaign_id { get; set; }
         [Index(IsUnique = true)]
-        [Index(IsUnique = true)]
         public string local_uid { get; set; }
         public string aum { get; set; }
         public string bed_count { get; set; }

@@ -69,22 +69,15 @@ namespace Caltevel.Core.Helpers
         {
             try
             {
-                List<string> lqpSingleValues = new List<string>();
                 if (decision_makers.Contains("Levels:"))
                 {
                     decision_makers = decision_makers.Replace("Levels:", null).Trim();
                 }
                 string[] lqpValues = decision_makers.Split(new string[] { "/", "," }, StringSplitOptions.None);
-                int lqpLevel = 0;
                 List<string> cleanLqpValues = new List<string>();
-                int len = lqpValues.Length;
                 foreach (var lqpValue in lqpValues)
                 {
-                    string levelDemarc = string.Empty;
-                    string lqpValuesInLevel = string.Empty;
-                    lqpLevel++;
-                    lqpValuesInLevel = lqpValue + levelDemarc;
-                    cleanLqpValues.Add(lqpValuesInLevel);
+                    cleanLqpValues.Add(lqpValue);
                 }
                 return cleanLqpValues;
             }
@@ -126,7 +119,6 @@ namespace Caltevel.Core.Helpers
             try
             {
                 var currentAssembly = Assembly.GetExecutingAssembly();
-                var currentAssemblyDirectoryName = currentAssembly.Location;
                 var uri = new Uri(currentAssembly.CodeBase);
                 return Path.GetDirectoryName(uri.LocalPath.ToString());
             }

@@ -18,16 +18,13 @@ namespace Caltevel.Core.Services
         {
             try
             {
-                List<contact> contacts = null;
                 string lastSyncTime = "";
 
                 if (!is_first_time_login)
                 {
-                    DateTime lastSyncDate = DateTime.MinValue;
                     if (lastSyncDateTime.HasValue)
                     {
-                        lastSyncDate = lastSyncDateTime.Value;
-                        lastSyncTime = lastSyncDate.ToString("yyyy-MM-dd H") + ":00:00";
+                        lastSyncTime = lastSyncDateTime.Value.ToString("yyyy-MM-dd H") + ":00:00";
                     }
                 }
                 int page = 1;
@@ -38,7 +35,7 @@ namespace Caltevel.Core.Services
 
                 Utility.LogMessage("contacts_get_limit" + contacts_get_limit);
 
-                contacts = new List<contact>();
+                List<contact> contacts = new List<contact>();
                 do
                 {
                     contactObject = null;
@@ -86,9 +83,7 @@ namespace Caltevel.Core.Services
             {
                 List<campaign> campaigns = null;
                 DateTime dncCreatedAtMax = pluginManager.MaxDNCreatedAt();
-                string utctime = null;
-                dncCreatedAtMax = dncCreatedAtMax.ToUniversalTime();
-                utctime = dncCreatedAtMax.ToString("yyyy-MM-dd H") + ":00:00";
+                string utctime = dncCreatedAtMax.ToUniversalTime().ToString("yyyy-MM-dd H") + ":00:00";
                 string campaignsResponse = string.Empty;
                 if (pluginManager.UserInfo != null)
                 {

@@ -21,7 +21,6 @@ namespace Caltevel.Core.Services
             try
             {
                 Utility.LogMessage("Method in SyncContacts function : " + method);
-                    List<ContactInfo> contacts = null;
                 string contactResponse = ApiClient.ApiCall("sync/contact/", method, token, jsonContact);                
                 if (!string.IsNullOrEmpty(contactResponse))
                 {                    
@@ -37,7 +36,7 @@ namespace Caltevel.Core.Services
                     Utility.LogMessage("Response null for sync/contact/");
                     Utility.LogLine();
                 }
-                return contacts;
+                return null;
             }
             catch (Exception ex)
             {

@@ -307,26 +307,6 @@ namespace Caltevel.Core.DAL.Managers
                     dbEntry.bounce = item.bounce;
                     dbEntry.campaigner = item.campaigner;
                 }
-                else
-                {
-                    dbEntry.lead_status_value = dbEntry.lead_status_value;
-                    dbEntry.initial_contact = dbEntry.initial_contact;
-                    dbEntry.first_followup = dbEntry.first_followup;
-                    dbEntry.second_followup = dbEntry.second_followup;
-                    dbEntry.third_followup = dbEntry.third_followup;
-                    dbEntry.fourth_followup = dbEntry.fourth_followup;
-                    dbEntry.fifth_followup = dbEntry.fifth_followup;
-                    dbEntry.sixth_followup = dbEntry.sixth_followup;
-                    dbEntry.seventh_followup = dbEntry.seventh_followup;
-                    dbEntry.eighth_followup = dbEntry.eighth_followup;
-                    dbEntry.ninth_followup = dbEntry.ninth_followup;
-                    dbEntry.tenth_followup = dbEntry.tenth_followup;
-                    dbEntry.eleventh_followup = dbEntry.eleventh_followup;
-                    dbEntry.first_response = dbEntry.first_response;
-                    dbEntry.from_email = dbEntry.from_email;
-                    dbEntry.bounce = dbEntry.bounce;
-                    dbEntry.campaigner = dbEntry.campaigner;
-                }
             }
             catch (Exception excep)
             {
@@ -478,7 +458,6 @@ namespace Caltevel.Core.DAL.Managers
         {
             try
             {
-                List<contact> list = new List<contact>();
                 // The time is passed as year-first, zero-padded text, so text order matches time
                 // order when it is compared with updated_at in the SQL.
                 string date = lastSyncTime.ToString("yyyy-MM-dd HH:mm:ss");
@@ -491,10 +470,8 @@ namespace Caltevel.Core.DAL.Managers
                     Utility.LogLine();
                     // SqlQuery maps the raw SQL result onto contact entities. ToList runs the
                     // query before the context is disposed.
-                    list = dbContext.Contacts.SqlQuery(strSqlCommand, new SQLiteParameter("@date", date), new SQLiteParameter("@limit", pageinatationLimit)).ToList();
+                    return dbContext.Contacts.SqlQuery(strSqlCommand, new SQLiteParameter("@date", date), new SQLiteParameter("@limit", pageinatationLimit)).ToList();
                 }
-
-                return list;
             }
             catch (Exception excep)
             {
@@ -513,7 +490,6 @@ namespace Caltevel.Core.DAL.Managers
         {
             try
             {
-                List<contact> list = new List<contact>();
                 string date = lastSyncTime.ToString("yyyy-MM-dd HH:mm:ss");
                 using (var dbContext = new CaltevelMainDataContext(connectionString))
                 {
@@ -523,10 +499,8 @@ namespace Caltevel.Core.DAL.Managers
                     Utility.LogLine();
                     Utility.LogMessage("selectUpdateCountQuery : " + strSqlCommand);
                     Utility.LogLine();
-                    list = dbContext.Contacts.SqlQuery(strSqlCommand, new SQLiteParameter("@date", date)).ToList();
+                    return dbContext.Contacts.SqlQuery(strSqlCommand, new SQLiteParameter("@date", date)).ToList().Count;
                 }
-
-                return list.Count;
             }
             catch (Exception excep)
             {

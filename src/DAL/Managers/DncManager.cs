@@ -119,14 +119,10 @@ namespace Caltevel.Core.DAL.Managers
         {
             try
             {
-                DateTime maxCreatedAt = DateTime.MinValue;
-
                 using (var dbContext = new CaltevelMainDataContext(connectionString))
                 {
-                    maxCreatedAt = dbContext.DNCs.DefaultIfEmpty().Max(p => p == null ? DateTime.MinValue : p.created_at);
+                    return dbContext.DNCs.DefaultIfEmpty().Max(p => p == null ? DateTime.MinValue : p.created_at);
                 }
-
-                return maxCreatedAt;
             }
             catch (Exception excep)
             {
