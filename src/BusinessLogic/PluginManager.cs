@@ -1085,7 +1085,7 @@ namespace Caltevel.Core.BusinessLogic
                     this.updateSyncStatus(-1, idsString);
 
                     successcontactlist.AddRange(this.SyncContactsToServer(contacts));
-                    this.SaveDataToDbBasedOnLocalUID(null, successcontactlist.AsQueryable<contact>());
+                    this.SaveDataToDbBasedOnLocalUID(null, successcontactlist.AsQueryable());
                 }
             }
             catch (Exception ex)

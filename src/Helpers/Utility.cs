@@ -120,7 +120,7 @@ namespace Caltevel.Core.Helpers
             {
                 var currentAssembly = Assembly.GetExecutingAssembly();
                 var uri = new Uri(currentAssembly.CodeBase);
-                return Path.GetDirectoryName(uri.LocalPath.ToString());
+                return Path.GetDirectoryName(uri.LocalPath);
             }
             catch (Exception ex)
             {
