@@ -62,7 +62,7 @@ namespace Caltevel.Core.BusinessLogic
                 _member_Id = MemberID;
                 _campUID = campUID;
 
-                ConnectionString = Utility.GetSQLLiteFile(campUID, MemberID);
+                ConnectionString = Utility.GetSQLiteFile(campUID, MemberID);
             }
             catch (Exception ex)
             {
@@ -137,8 +137,8 @@ namespace Caltevel.Core.BusinessLogic
         {
             try
             {
-                ContactManager contactService = new ContactManager();
-                contactService.BatchSaveAndUpdate(ConnectionString, newContacts, updatedContacts);
+                ContactManager contactManager = new ContactManager();
+                contactManager.BatchSaveAndUpdate(ConnectionString, newContacts, updatedContacts);
             }
             catch (Exception ex)
             {
@@ -163,12 +163,12 @@ namespace Caltevel.Core.BusinessLogic
                          campaignManager.Update(ConnectionString, campaign);
                          long campid = campaignManager.getCampIdByCampUID(ConnectionString, campaign.campaign_uid);
 
-                         LqpManager lqpmanager = new LqpManager();
-                         long lqpId = lqpmanager.getIdByCampID(ConnectionString, campid);
+                         LqpManager lqpManager = new LqpManager();
+                         long lqpId = lqpManager.getIdByCampID(ConnectionString, campid);
                          lqp _lqp = campaign.lqps.First();
                          _lqp.campaign_id = campid;
                          _lqp.id = lqpId;
-                         lqpmanager.Update(ConnectionString, _lqp);
+                         lqpManager.Update(ConnectionString, _lqp);
                      }
                 }
 
@@ -187,9 +187,9 @@ namespace Caltevel.Core.BusinessLogic
             try
             {
 
-                ContactManager contactService = new ContactManager();
+                ContactManager contactManager = new ContactManager();
 
-                List<string> emails = contactService.GetAll(ConnectionString, this.CampUID).Select(t => t.email).ToList();
+                List<string> emails = contactManager.GetAll(ConnectionString, this.CampUID).Select(t => t.email).ToList();
                     
                 bool isUpdate = false;
 
@@ -1223,8 +1223,8 @@ namespace Caltevel.Core.BusinessLogic
         {
             try
             {
-                ContactManager contactService = new ContactManager();
-                contactService.BatchSaveAndUpdateBasedOnLocalUID(ConnectionString, newContacts, updatedContacts);
+                ContactManager contactManager = new ContactManager();
+                contactManager.BatchSaveAndUpdateBasedOnLocalUID(ConnectionString, newContacts, updatedContacts);
             }
             catch (Exception ex)
             {

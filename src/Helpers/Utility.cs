@@ -88,28 +88,28 @@ namespace Caltevel.Core.Helpers
             }
         }
 
-        internal static string GetSQLLiteFile(string campaignId, int excel_member_id)
+        internal static string GetSQLiteFile(string campaignId, int excel_member_id)
         {
             try
             {
-                string sqlLiteFile = GetSQLLiteFolder(campaignId);
-                sqlLiteFile = Path.Combine(sqlLiteFile, string.Format("{0}_{1}.sqlite3", campaignId, excel_member_id));
-                if (!File.Exists(sqlLiteFile))
+                string sqliteFile = GetSQLiteFolder(campaignId);
+                sqliteFile = Path.Combine(sqliteFile, string.Format("{0}_{1}.sqlite3", campaignId, excel_member_id));
+                if (!File.Exists(sqliteFile))
                 {
                     var installDir = GetInstallFolder();
                     var schema = Path.Combine(installDir, "Schema.db");
                     IsSQLSchemaExist = false;
-                    File.Copy(schema, sqlLiteFile);
+                    File.Copy(schema, sqliteFile);
                 }
                 else
                 {
                     IsSQLSchemaExist = true;
                 }
-                return string.Format("data source={0}", sqlLiteFile);
+                return string.Format("data source={0}", sqliteFile);
             }
             catch (Exception ex)
             {
-                Utility.LogExceptionMessage("Utility", "GetSQLLiteFile", ex);
+                Utility.LogExceptionMessage("Utility", "GetSQLiteFile", ex);
                 return null;
             }
         }
@@ -129,7 +129,7 @@ namespace Caltevel.Core.Helpers
             }
         }
 
-        private static string GetSQLLiteFolder(string campUID)
+        private static string GetSQLiteFolder(string campUID)
         {
             try
             {
@@ -144,7 +144,7 @@ namespace Caltevel.Core.Helpers
             }
             catch (Exception ex)
             {
-                Utility.LogExceptionMessage("Utility", "GetSQLLiteFolder", ex);
+                Utility.LogExceptionMessage("Utility", "GetSQLiteFolder", ex);
                 return null;
             }
         }
